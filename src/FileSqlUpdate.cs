@@ -111,7 +111,7 @@ namespace LiveUpdate
                         this.InvokeGenerateProgress(e);
                         progresso++;
                         MyLog.getLog().Debug(query);
-                        UtilSql.ExecuteNonQuery(query);
+                        UtilSql.ExecuteNonQueryWhitoutTrans(query);
                     }
                     UtilSql.SqlTran.Commit();
                     UtilSql.SqlConn.Close();

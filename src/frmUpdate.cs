@@ -113,7 +113,7 @@ namespace LiveUpdate
 
         private void frmUpdate_Load(object sender, EventArgs e)
         {
-            string dir = Configuracion.getAppPath() + "\\Sqls";
+            string dir = Path.Combine(Configuracion.getAppPath(), "Sqls");
             if (!Directory.Exists(dir))
             {
                 Directory.CreateDirectory("Sqls");
