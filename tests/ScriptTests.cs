@@ -9,7 +9,7 @@ public class ScriptTests
 
     private static string Script(string text)
     {
-        string path = Path.GetTempFileName();
+        string path = Path.Combine(Stubs.Folder, Path.GetRandomFileName());
         File.WriteAllText(path, text);
         return path;
     }

@@ -11,13 +11,22 @@ using Xunit;
 public class Stubs : IDisposable
 {
     public const int SqlPort = 14331;
+    public const int WebPort = 18081;
 
-    private readonly string _data = Path.Combine(Path.GetTempPath(), "liveupdate-tests-" + Guid.NewGuid().ToString("N"));
+    /// <summary>The tests' own temp folder, deleted when they end.</summary>
+    public static readonly string Folder = Path.Combine(Path.GetTempPath(), "liveupdate-tests-" + Guid.NewGuid().ToString("N"));
+
+    /// <summary>The folder that the update web stand-in serves.</summary>
+    public static readonly string Web = Path.Combine(Folder, "web");
+
     private readonly Process _sql;
+    private readonly Process _web;
 
     public Stubs()
     {
-        _sql = Start("sqlserver.py", SqlPort, _data);
+        Directory.CreateDirectory(Web);
+        _sql = Start("sqlserver.py", SqlPort, Path.Combine(Folder, "data"));
+        _web = Start("updateserver.py", WebPort, Web);
     }
 
     public static string StubsFolder
@@ -65,9 +74,12 @@ public class Stubs : IDisposable
 
     public void Dispose()
     {
-        _sql.Kill();
-        _sql.WaitForExit();
-        Directory.Delete(_data, true);
+        foreach (Process stub in new[] { _sql, _web })
+        {
+            stub.Kill();
+            stub.WaitForExit();
+        }
+        Directory.Delete(Folder, true);
     }
 }
 
