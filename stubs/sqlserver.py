@@ -143,8 +143,7 @@ class Handler(socketserver.BaseRequestHandler):
     def login(self, data):
         offset, length = struct.unpack_from('<HH', data, 68)
         name = data[offset:offset + 2 * length].decode('utf-16-le') or 'master'
-        self.db = sqlite3.connect(os.path.join(sys.argv[2], name + '.db'), isolation_level=None,
-                                  timeout=30, check_same_thread=False)
+        self.db = sqlite3.connect(os.path.join(sys.argv[2], name + '.db'), isolation_level=None, timeout=30)
         ack = struct.pack('<B', 1) + struct.pack('>I', 0x74000004) + b_varchar('sqlserver-stub') + bytes([1, 0, 0, 0])
         return (envchange(1, b_varchar(name), b_varchar('master'))
                 + envchange(7, bytes([len(COLLATION)]) + COLLATION, b'\x00')
