@@ -114,7 +114,7 @@ class Handler(socketserver.BaseRequestHandler):
         return struct.unpack_from('<I', data)[0]
 
     def receive(self):
-        kind, data = None, b''
+        data = b''
         while True:
             header = self.read(8)
             if header is None:
@@ -172,23 +172,22 @@ class Handler(socketserver.BaseRequestHandler):
 
     def manage(self, request):
         """Transaction manager requests: 5 begin, 7 commit, 8 rollback."""
-        descriptor = bytes([8]) + struct.pack('<Q', self.transaction)
         try:
             if request == 5:
                 self.db.execute('BEGIN')
                 self.transaction += 1
-                descriptor = bytes([8]) + struct.pack('<Q', self.transaction)
-                return envchange(8, descriptor, b'\x00') + done(DONE, 0)
-            if request == 7:
+            elif request == 7:
                 self.db.execute('COMMIT')
-                return envchange(9, b'\x00', descriptor) + done(DONE, 0)
-            if request == 8:
+            elif request == 8:
                 if self.db.in_transaction:
                     self.db.execute('ROLLBACK')
-                return envchange(10, b'\x00', descriptor) + done(DONE, 0)
-            return error('transaction request %d is not served' % request) + done(DONE, ERROR)
+            else:
+                return error('transaction request %d is not served' % request) + done(DONE, ERROR)
         except sqlite3.Error as exc:
             return error(str(exc)) + done(DONE, ERROR)
+        descriptor = bytes([8]) + struct.pack('<Q', self.transaction)
+        new, old = (descriptor, b'\x00') if request == 5 else (b'\x00', descriptor)
+        return envchange({5: 8, 7: 9, 8: 10}[request], new, old) + done(DONE, 0)
 
 
 class Server(socketserver.ThreadingTCPServer):
