@@ -67,11 +67,14 @@ namespace LiveUpdate
                 catch (Exception e)
                 {
                     MyLog.getLog().Error("Configuracion.Connection() " + e.Message);
-                    if (_connection.State == ConnectionState.Open)
+                    if (_connection != null)
                     {
-                        _connection.Close();
+                        if (_connection.State == ConnectionState.Open)
+                        {
+                            _connection.Close();
+                        }
+                        _connection.Dispose();
                     }
-                    _connection.Dispose();
                     _connection = null;
                     return null;
                 }
@@ -91,11 +94,14 @@ namespace LiveUpdate
                 catch (Exception e)
                 {
                     MyLog.getLog().Error("Configuracion.ConnectionGenerica() " + e.Message);
-                    if (_connectionGenerica.State == ConnectionState.Open)
+                    if (_connectionGenerica != null)
                     {
-                        _connectionGenerica.Close();
+                        if (_connectionGenerica.State == ConnectionState.Open)
+                        {
+                            _connectionGenerica.Close();
+                        }
+                        _connectionGenerica.Dispose();
                     }
-                    _connectionGenerica.Dispose();
                     _connectionGenerica = null;
                     return null;
                 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using LiveUpdate;
 using Xunit;
@@ -17,6 +18,22 @@ public class UpdateSqlTests
 
         Assert.Equal(15, new UpdateSql().getVersionSeguimiento());
         Assert.Equal(21, new UpdateSql().getVersionGenerica());
+
+        // A first access with a connection string that is not one is logged and gives no connection.
+        SetField("_connection", null);
+        SetField("_connectionGenerica", null);
+        SetField("_connectionString", "no es una cadena");
+        SetField("_connectionStringGenerica", "no es una cadena");
+        try
+        {
+            Assert.Null(Configuracion.Connection);
+            Assert.Null(Configuracion.ConnectionGenerica);
+        }
+        finally
+        {
+            SetField("_connectionString", Seguimiento);
+            SetField("_connectionStringGenerica", Generica);
+        }
     }
 
     [Fact]
@@ -42,6 +59,11 @@ public class UpdateSqlTests
 
         Assert.Equal(10, new UpdateSql().getVersionSeguimiento());
         Assert.Equal("0", Stubs.Sql(Generica, "SELECT count(*) FROM sqlite_master WHERE name = 'Generica'"));
+    }
+
+    private static void SetField(string name, object value)
+    {
+        typeof(Configuracion).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
     }
 
     // Both databases at version 1.0 (10); Seguimiento_10 is not newer, 11 and 12 are, and 12 needs 11.
