@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using log4net;
 namespace LiveUpdate
@@ -59,7 +60,7 @@ namespace LiveUpdate
                     
                     string lido = sr.ReadToEnd();                    
 
-                    // A separator is "go" right after a line break, in any letter case. Each one
+                    // A separator is the word "go" right after a line break, in any letter case. Each one
                     // becomes one marker string so that a single Split can find them all, whatever
                     // the line ending.
                     lido = lido.Replace("\rgo\r\n", "1478963214789632147896321");
@@ -70,32 +71,32 @@ namespace LiveUpdate
                     // The longer forms with a trailing CRLF are replaced first, so their line
                     // break goes with the separator and the next batch does not start with a blank
                     // line.
-                    lido = lido.Replace("\rgo", "1478963214789632147896321");
-                    lido = lido.Replace("\rgO", "1478963214789632147896321");
-                    lido = lido.Replace("\rGo", "1478963214789632147896321");
-                    lido = lido.Replace("\rGO", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\rgo\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\rgO\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\rGo\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\rGO\\b", "1478963214789632147896321");
 
                     lido = lido.Replace("\ngo\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\ngO\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\nGo\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\nGO\r\n", "1478963214789632147896321");
 
-                    lido = lido.Replace("\ngo", "1478963214789632147896321");
-                    lido = lido.Replace("\ngO", "1478963214789632147896321");
-                    lido = lido.Replace("\nGo", "1478963214789632147896321");
-                    lido = lido.Replace("\nGO", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\ngo\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\ngO\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\nGo\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\nGO\\b", "1478963214789632147896321");
 
                     lido = lido.Replace("\r\ngo\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\r\ngO\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\r\nGo\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\r\nGO\r\n", "1478963214789632147896321");
 
-                    lido = lido.Replace("\r\ngo", "1478963214789632147896321");
-                    lido = lido.Replace("\r\ngO", "1478963214789632147896321");
-                    lido = lido.Replace("\r\nGo", "1478963214789632147896321");
-                    lido = lido.Replace("\r\nGO", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\r\ngo\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\r\ngO\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\r\nGo\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\r\nGO\\b", "1478963214789632147896321");
 
-                    // Every "go" that starts a line has become this marker, so splitting on it
+                    // Every "go" word that starts a line has become this marker, so splitting on it
                     // yields one batch per separator, and empty batches (like two separators in a
                     // row) are dropped.
                     string[] lines = lido.Split(new string[] { "1478963214789632147896321" }, StringSplitOptions.RemoveEmptyEntries);

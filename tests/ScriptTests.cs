@@ -42,7 +42,7 @@ public class ScriptTests
         UtilSql.SqlConn = Configuracion.Connection;
         UtilSql.SqlConn.Open();
         UtilSql.SqlTran = UtilSql.SqlConn.BeginTransaction();
-        FileSqlUpdate ok = new FileSqlUpdate { FullPath = Script("CREATE TABLE Unix (x text)\nGO\nINSERT INTO Unix VALUES ('a')\n") };
+        FileSqlUpdate ok = new FileSqlUpdate { FullPath = Script("CREATE TABLE Unix (x text,\ngoles text)\nGO\nINSERT INTO Unix VALUES ('a', 'b')\n") };
         Assert.True(ok.ActualizarBD(1));
         Assert.Null(UtilSql.SqlTran);
         Assert.Equal("1", Stubs.Sql(Seguimiento, "SELECT count(*) FROM Unix"));
