@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace LiveUpdate
 {
@@ -26,6 +27,7 @@ namespace LiveUpdate
                     buffer = buffer.Replace("\r\ngO\r\n", "1478963214789632147896321");
                     buffer = buffer.Replace("\r\nGo\r\n", "1478963214789632147896321");
                     buffer = buffer.Replace("\r\nGO\r\n", "1478963214789632147896321");
+                    buffer = Regex.Replace(buffer, "\ngo\\b", "1478963214789632147896321", RegexOptions.IgnoreCase);
                     string[] sqls = buffer.Split(
                         new string[] { "1478963214789632147896321" }, 
                         StringSplitOptions.RemoveEmptyEntries);

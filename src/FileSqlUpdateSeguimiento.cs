@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace LiveUpdate
 {
@@ -30,6 +31,7 @@ namespace LiveUpdate
                     strScript = strScript.Replace("\r\ngO\r\n", "1478963214789632147896321");
                     strScript = strScript.Replace("\r\nGo\r\n", "1478963214789632147896321");
                     strScript = strScript.Replace("\r\nGO\r\n", "1478963214789632147896321");
+                    strScript = Regex.Replace(strScript, "\ngo\\b", "1478963214789632147896321", RegexOptions.IgnoreCase);
 
                     String[] delimiters = { "1478963214789632147896321" };
                     string[] arrayScript = strScript.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);

@@ -6,6 +6,7 @@ using Xunit;
 public class ScriptTests
 {
     private static readonly string Seguimiento = Configuracion.ConnectionString;
+    private static readonly string Generica = Configuracion.ConnectionStringGenerica;
 
     private static string Script(string text)
     {
@@ -15,7 +16,7 @@ public class ScriptTests
     }
 
     [Fact]
-    public void SeguimientoScriptRunsEachGoBatchInOneTransaction()
+    public void DatabaseScriptsRunEachGoBatchInOneTransaction()
     {
         Stubs.Sql(Seguimiento, "DROP TABLE IF EXISTS Lotes", "DROP TABLE IF EXISTS Roto");
 
@@ -32,6 +33,13 @@ public class ScriptTests
         };
         Assert.False(failing.ActualizarBD(1));
         Assert.Equal("0", Stubs.Sql(Seguimiento, "SELECT count(*) FROM sqlite_master WHERE name = 'Roto'"));
+
+        // LF line ends and a last GO with no line break after it, through each database's class.
+        string lf = Script("DROP TABLE IF EXISTS Lf\nGO\nCREATE TABLE Lf (x text)\ngo\nINSERT INTO Lf VALUES ('a')\nGO");
+        Assert.True(new FileSqlUpdateSeguimiento { FullPath = lf }.ActualizarBD(1));
+        Assert.True(new FileSqlUpdateGenerica { FullPath = lf }.ActualizarBD(1));
+        Assert.Equal("1", Stubs.Sql(Seguimiento, "SELECT count(*) FROM Lf"));
+        Assert.Equal("1", Stubs.Sql(Generica, "SELECT count(*) FROM Lf"));
     }
 
     [Fact]
