@@ -116,7 +116,7 @@ namespace LiveUpdate
             string dir = Path.Combine(Configuracion.getAppPath(), "Sqls");
             if (!Directory.Exists(dir))
             {
-                Directory.CreateDirectory("Sqls");
+                Directory.CreateDirectory(dir);
             }
             this.doHeaderGrilla();
             this.frmLoadScriptSeguimiento(dir);
