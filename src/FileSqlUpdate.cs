@@ -128,7 +128,10 @@ namespace LiveUpdate
                 // Rollback undoes every batch already run from this script, so a failure leaves
                 // none of it applied.
                 MyLog.getLog().Error(ex.Message);
-                UtilSql.SqlTran.Rollback();
+                if (UtilSql.SqlTran.Connection != null)
+                {
+                    UtilSql.SqlTran.Rollback();
+                }
                 UtilSql.SqlConn.Close();
                 UtilSql.SqlTran.Dispose();
                 UtilSql.SqlTran = null;

@@ -54,7 +54,10 @@ namespace LiveUpdate
             catch (Exception e)
             {
                 MyLog.getLog().Error(e.Message);
-                UtilSql.SqlTran.Rollback();
+                if (UtilSql.SqlTran.Connection != null)
+                {
+                    UtilSql.SqlTran.Rollback();
+                }
                 UtilSql.SqlConn.Close();
                 UtilSql.SqlTran.Dispose();
                 UtilSql.SqlTran = null;
