@@ -56,7 +56,6 @@ namespace LiveUpdate
         public static void DownloadAndExecute(string url)
         {
             WebClient webClient = new WebClient();
-            WebClient webClien2 = new WebClient();
             try
             {
                 string tempLocation = Path.GetTempFileName();
@@ -65,7 +64,7 @@ namespace LiveUpdate
                 string fileName = Path.GetFileName(uri.LocalPath);
                 string tempPath = Path.GetDirectoryName(tempLocation);
 
-                webClien2.DownloadFile(url, tempLocation);
+                webClient.DownloadFile(url, tempLocation);
 
                 //rename the temporary file
                 string file = Path.Combine(tempPath, fileName);
