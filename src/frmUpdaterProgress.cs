@@ -27,7 +27,7 @@ namespace LiveUpdate
             InitializeComponent();
         }
       
-        private void frmGenerarReporte_Load(object sender, EventArgs e)
+        private void frmUpdaterProgress_Load(object sender, EventArgs e)
         {      
             backgroundWorker1.RunWorkerAsync();                                                   
         }
