@@ -147,12 +147,11 @@ namespace LiveUpdate
         {
             int i = this.dgvDirectorio.Rows.Count;
 
-            foreach (AFileSqlUpdate fxmlupdate in list)
+            foreach (AFileSqlUpdate fileSqlUpdate in list)
             {
                 this.dgvDirectorio.Rows.Add();
-                this.dgvDirectorio.Rows[i].Tag = fxmlupdate;
-                int j = 0;                
-                this.dgvDirectorio[j++, i].Value = fxmlupdate.NameFile;
+                this.dgvDirectorio.Rows[i].Tag = fileSqlUpdate;
+                this.dgvDirectorio[0, i].Value = fileSqlUpdate.NameFile;
                 i++;
             }
         }      
