@@ -40,14 +40,14 @@ namespace LiveUpdate
                         GenerateProgressEventArgs(totalScript, arrayScript.GetLength(0), 0);
                     InvokeGenerateProgress(progreso);
 
-                    foreach (String scriptLIne in arrayScript)
+                    foreach (String scriptLine in arrayScript)
                     {
                         progreso = new GenerateProgressEventArgs(totalScript, arrayScript.GetLength(0), procesados);
                         InvokeGenerateProgress(progreso);
                         procesados++;
 
-                        MyLog.getLog().Debug(scriptLIne);
-                        UtilSql.ExecuteNonQuerySeguimiento(scriptLIne);
+                        MyLog.getLog().Debug(scriptLine);
+                        UtilSql.ExecuteNonQuerySeguimiento(scriptLine);
                     }
 
                     UtilSql.SqlTran.Commit();
