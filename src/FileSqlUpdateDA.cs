@@ -16,9 +16,9 @@ namespace LiveUpdate
             return Convert.ToInt32(strKeyVersion);
         }
 
-        public static List<AFileSqlUpdate> getFileSqlGenerica(String file, int versionActual) {
+        public static List<AFileSqlUpdate> getFileSqlGenerica(String pathSqlScript, int versionActual) {
             List<AFileSqlUpdate> lstFileSqlUpdate = new List<AFileSqlUpdate>();
-            DirectoryInfo dirSql = new DirectoryInfo(file);
+            DirectoryInfo dirSql = new DirectoryInfo(pathSqlScript);
             FileInfo[] fileSqls = dirSql.GetFiles("*Generica*.sql");
                         
             for (int i = 0; i < fileSqls.Length; i++)
@@ -41,10 +41,10 @@ namespace LiveUpdate
             return lstFileSqlUpdate;
         }
 
-        public static List<AFileSqlUpdate> getFileSqlSeguimiento(String file, int versionActual)
+        public static List<AFileSqlUpdate> getFileSqlSeguimiento(String pathSqlScript, int versionActual)
         {
             List<AFileSqlUpdate> lstFileSqlUpdate = new List<AFileSqlUpdate>();
-            DirectoryInfo dirSql = new DirectoryInfo(file);
+            DirectoryInfo dirSql = new DirectoryInfo(pathSqlScript);
             FileInfo[] fileSqls = dirSql.GetFiles("*Seguimiento*.sql");
 
             for (int i = 0; i < fileSqls.Length; i++)
