@@ -71,30 +71,21 @@ namespace LiveUpdate
                     // The longer forms with a trailing CRLF are replaced first, so their line
                     // break goes with the separator and the next batch does not start with a blank
                     // line.
-                    lido = Regex.Replace(lido, "\rgo\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\rgO\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\rGo\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\rGO\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\rgo\\b", "1478963214789632147896321", RegexOptions.IgnoreCase);
 
                     lido = lido.Replace("\ngo\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\ngO\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\nGo\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\nGO\r\n", "1478963214789632147896321");
 
-                    lido = Regex.Replace(lido, "\ngo\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\ngO\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\nGo\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\nGO\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\ngo\\b", "1478963214789632147896321", RegexOptions.IgnoreCase);
 
                     lido = lido.Replace("\r\ngo\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\r\ngO\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\r\nGo\r\n", "1478963214789632147896321");
                     lido = lido.Replace("\r\nGO\r\n", "1478963214789632147896321");
 
-                    lido = Regex.Replace(lido, "\r\ngo\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\r\ngO\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\r\nGo\\b", "1478963214789632147896321");
-                    lido = Regex.Replace(lido, "\r\nGO\\b", "1478963214789632147896321");
+                    lido = Regex.Replace(lido, "\r\ngo\\b", "1478963214789632147896321", RegexOptions.IgnoreCase);
 
                     // Every "go" word that starts a line has become this marker, so splitting on it
                     // yields one batch per separator, and empty batches (like two separators in a
